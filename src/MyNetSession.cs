@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Extensions.DependencyInjection;
+using NewLife.Data;
 using NewLife.Net;
 
 namespace Zalvotia.Abp.SocketServer.NewlifeNet
@@ -29,11 +30,11 @@ namespace Zalvotia.Abp.SocketServer.NewlifeNet
             _sessionHandler.OnConnected();
         }
 
-        protected override void OnDisconnected()
+        protected override void OnDisconnected(string reason)
         {
             // The handler runs before the base disconnect, while the session is still open.
             _sessionHandler.OnDisconnected();
-            base.OnDisconnected();
+            base.OnDisconnected(reason);
         }
 
         protected override void OnReceive(ReceivedEventArgs e)
@@ -41,7 +42,7 @@ namespace Zalvotia.Abp.SocketServer.NewlifeNet
             // Total covers the whole packet, so all of it is copied into one array for the
             // handler.
             var bytes = new byte[e.Packet.Total];
-            e.Packet.WriteTo(bytes, 0, -1);
+            e.Packet.ReadBytes(bytes);
             _sessionHandler.OnReceive(bytes);
         }
     }

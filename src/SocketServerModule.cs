@@ -1,0 +1,11 @@
+using Volo.Abp.Modularity;
+
+namespace Zalvotia.Abp.SocketServer
+{
+    /// <summary>
+    /// Socket服务端模块
+    /// </summary>
+    public class SocketServerModule : AbpModule
+    {
+    }
+}
