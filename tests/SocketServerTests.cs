@@ -13,9 +13,7 @@ namespace Zalvotia.Abp.SocketServer.NewlifeNet.Tests
 {
     public class SocketServerTests : IAsyncLifetime
     {
-        public class Recorder : BlockingCollection<(RecordingHandler, string)>
-        {
-        }
+        public class Recorder : BlockingCollection<(RecordingHandler, string)>;
 
         public class RecordingHandler(Recorder recorder) : ISocketSessionHandler
         {
